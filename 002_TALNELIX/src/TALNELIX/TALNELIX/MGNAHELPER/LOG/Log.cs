@@ -1,0 +1,28 @@
+using System.IO;
+
+namespace CYBERA.Helper
+{
+    public static class Log
+    {
+        public static int Message(string message)
+        {
+            File.WriteAllText("TALNELIX_Message.txt", message);
+
+            return 0;
+        }
+
+        public static int Error(string errorMessage)
+        {
+            File.WriteAllText("TALNELIX_Error.txt", errorMessage);
+
+            return 0;
+        }
+
+        public static int Debug(string debugMessage)
+        {
+            File.WriteAllText("TALNELIX_Debug.txt", debugMessage);
+
+            return 0;
+        }
+    }
+}

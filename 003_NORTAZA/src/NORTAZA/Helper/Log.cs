@@ -1,0 +1,25 @@
+using System.IO;
+
+namespace CYBERA.Helper
+{
+    public static class Log
+    {
+        public static int Message(string message)
+        {
+            File.WriteAllText("NORTAZA_Message.txt", message);
+            return 0;
+        }
+
+        public static int Error(string errorMessage)
+        {
+            File.WriteAllText("NORTAZA_Error.txt", errorMessage);
+            return 0;
+        }
+
+        public static int Debug(string debugMessage)
+        {
+            File.WriteAllText("NORTAZA_Debug.txt", debugMessage);
+            return 0;
+        }
+    }
+}

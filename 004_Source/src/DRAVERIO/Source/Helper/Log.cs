@@ -1,0 +1,40 @@
+using System.IO;
+
+namespace CYBERA.Helper
+{
+    /// <summary>
+    /// Static log class to write logs to files.
+    /// </summary>
+    public static class Log
+    {
+        /// <summary>
+        /// Write line to message log.
+        /// </summary>
+        /// <param name="message">Message to be written.</param>
+        public static int Message(string message)
+        {
+            File.WriteAllText("DRAVERIO_Message.txt", message);
+            return 0;
+        }
+
+        /// <summary>
+        /// Write line to error log.
+        /// </summary>
+        /// <param name="errorMessage">Message to be written.</param>
+        public static int Error(string errorMessage)
+        {
+            File.WriteAllText("DRAVERIO_Error.txt", errorMessage);
+            return 0;
+        }
+
+        /// <summary>
+        /// Write line to debug log.
+        /// </summary>
+        /// <param name="debugMessage">Message to be written.</param>
+        public static int Debug(string debugMessage)
+        {
+            File.WriteAllText("DRAVERIO_Debug.txt", debugMessage);
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using CYBERA.Helper;
+using CYBERA.EXE;
+namespace BELVIZO
+{
+    public class Program
+    {
+        public static DateTime LastLive = DateTime.UtcNow;
+        public static TimeSpan MaxIdle = new TimeSpan(0, 1, 0);
+        static object Lock = new object();
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            try
+            {
+                Console.InputEncoding = Encoding.UTF8;
+ Console.OutputEncoding = Encoding.UTF8;
+
+                var size = 20000;
+                var buffer = new byte[size];
+                var inStd = Console.OpenStandardInput(buffer.Length);
+                Console.SetIn(new StreamReader(inStd, Console.InputEncoding, false, buffer.Length));
+                size = 100000;
+                buffer = new byte[size];
+                var outStd = Console.OpenStandardOutput(buffer.Length);
+
+                Initialize.Start();
+                int sleep = 0;
+                while (true)
+                {
+                    string s0 = Console.In.ReadLine();
+                    string s1 = Base64Decode(s0);
+                    if (s1 != null && s1 != "")
+                    {
+                        string s2 = Interface.Process(s1);
+                        string s3 = Base64Encode(s2);
+                        Console.Out.WriteLine(s3);
+                        Console.Out.Flush();
+                        sleep = 0;
+                        LastLive = DateTime.UtcNow;
+                    }
+                    else
+                    {
+                        var t = DateTime.UtcNow;
+                        var d = t.Subtract(LastLive);
+                        if (d > MaxIdle)
+                        {
+                            Exit();
+                        }
+                        AdjustSleep(ref sleep);
+                        Thread.Sleep(sleep);
+                        continue;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Exception: " + ex.ToString());
+            }
+        }
+
+        public static void AdjustSleep(ref int sleep)
+        {
+
+
+            sleep = sleep + 1;
+            if (sleep > 10)
+            {
+                sleep = 10;
+            }
+
+        }
+
+
+        public static void Exit()
+        {
+                Initialize.Stop();
+                Environment.Exit(0);
+        }
+
+
+        private static string Base64Encode(string plainText)
+        {
+            var plainTextBytes = System.Text.Encoding.UTF8.GetBytes(plainText);
+            return System.Convert.ToBase64String(plainTextBytes);
+        }
+
+        private static string Base64Decode(string base64EncodedData)
+        {
+            var base64EncodedBytes = System.Convert.FromBase64String(base64EncodedData);
+            return System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
+        }
+    }
+}
