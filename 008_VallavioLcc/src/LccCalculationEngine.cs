@@ -48,7 +48,7 @@ namespace Vallavio.Lcc.Engine
                 state.qv1_j = ahu.Qv1Nom * exhaustFraction;
                 state.qv2_j = ahu.Qv2Nom * supplyFraction;
 
-                state.Trace?.AppendLine($"[ENGINE] Hour {j}: exhaustFraction={exhaustFraction:F0}%, supplyFraction={supplyFraction:F0}%, qv1={state.qv1_j:F3}m³/s, qv2={state.qv2_j:F3}m³/s");
+                state.Trace?.AppendLine($"[ENGINE] Hour {j}: exhaustFraction={exhaustFraction * 100:F0}%, supplyFraction={supplyFraction * 100:F0}%, qv1={state.qv1_j:F3}m³/s, qv2={state.qv2_j:F3}m³/s");
 
                 // Skip hour if AHU is OFF (both fractions are 0)
                 if (exhaustFraction == 0 && supplyFraction == 0)

@@ -44,7 +44,7 @@ namespace Vallavio.Lcc.Functions
             double tODA = state.tODA_j;
 
             // Extract temperature at exhaust side of rotor
-            double t11 = ahu.ExhaustFanPosition == FanPosition.BlowThrough ? state.tETA_j + state.dtFAN1_j : state.tETA_j;
+            double t11 = ahu.ExhaustFanPosition == ExhaustFanPosition.BeforeHeatRecovery ? state.tETA_j + state.dtFAN1_j : state.tETA_j;
 
             double C1, C2;
             GetTemperatureCFactors(ahu.RotorType, out C1, out C2);

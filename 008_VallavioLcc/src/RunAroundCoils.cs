@@ -18,7 +18,7 @@ namespace Vallavio.Lcc.Functions
             state.x22_j = state.xODA_j;
 
             // Extract temperature at exhaust side of RAC coil
-            double t11 = ahu.ExhaustFanPosition == FanPosition.BlowThrough ? state.tETA_j + state.dtFAN1_j : state.tETA_j;
+            double t11 = ahu.ExhaustFanPosition == ExhaustFanPosition.BeforeHeatRecovery ? state.tETA_j + state.dtFAN1_j : state.tETA_j;
 
             double flowRatio = state.qv2_j / ahu.Qv2Nom;  // qv21 / qv21_max
             double fv = C1_RAC * ahu.UhrNom * (flowRatio - 1.0) + C2_RAC;

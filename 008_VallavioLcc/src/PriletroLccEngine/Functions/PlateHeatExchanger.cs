@@ -25,7 +25,7 @@ namespace Vallavio.Lcc.Functions
 
             // Determine t11: temperature of air entering PHE primary
             double t11;
-            if (ahu.ExhaustFanPosition == ExhaustFanPosition.BeforeHRS)
+            if (ahu.ExhaustFanPosition == ExhaustFanPosition.BeforeHeatRecovery)
             {
                 // Exhaust FAN before HRS: ETA is heated by FAN1 inside the AHU
                 t11 = state.tETA_j + state.dtFAN1_j;
@@ -143,7 +143,7 @@ namespace Vallavio.Lcc.Functions
                                       * (t11 - t12_MIN);
                 state.PHRS_H_j = PHRS_H_limited;
 
-                if (ahu.PreheaterType == Preheater.None)
+                if (ahu.PreheaterType == PreheaterType.None)
                 {
                     state.t22_j = t21 + PHRS_H_limited / (1.2 * 1.006 * state.qv2_j);
 
