@@ -46,7 +46,7 @@ namespace CYBERA.EXE
         public static class Calc
         {
             [System.Xml.Serialization.XmlIgnore]
-            private static PluginLib.PlugInSelect Dll = (PluginLib.PlugInSelect)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("19D8B030-AAA7-4CDA-BCC6-9A154C688413")));
+            private static PluginLib.PlugInSelect Dll = (PluginLib.PlugInSelect)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("19D8B030-AAA7-4CDA-BCC6-9A154C688413")) ?? typeof(PluginLib.PlugInSelect));
             public static string V_1_0_0(string[] input)
             {
                 string selected;
