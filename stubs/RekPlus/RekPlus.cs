@@ -52,17 +52,18 @@ namespace RekPlus
         public double condensation_supplyOut, condensation_exhaustOut, condensation_supplyOut_gkg, condensation_exhaustOut_gkg;
         public double airVolume_supplyOut, airVolume_exhaustOut, airVolume_supplyIn_kgh, airVolume_exhaustIn_kgh;
 
+        private static readonly string[] Inputs = { "airPressure", "altitude", "packageWidth", "temperature_supplyIn", "temperature_exhaustIn",
+            "stdAirVolume_supplyIn", "airVolume_supplyIn", "stdAirVolume_exhaustIn", "airVolume_exhaustIn", "relHumidity_supplyIn", "relHumidity_exhaustIn" };
+
+        // Inputs the calculation filled in itself; deleteResults empties them again, as the results they are.
+        internal readonly List<string> derived = new List<string>();
+
         public void deleteResults()
         {
-            var inputs = (type, airPressure, altitude, packageWidth, bypassBlindedSite, bypassMountingEdgeSize, temperature_supplyIn,
-                temperature_exhaustIn, stdAirVolume_supplyIn, airVolume_supplyIn, stdAirVolume_exhaustIn, airVolume_exhaustIn,
-                relHumidity_supplyIn, relHumidity_exhaustIn);
             foreach (var field in typeof(Recuperator).GetFields())
-                if (field.FieldType == typeof(double))
+                if (field.FieldType == typeof(double) && (Array.IndexOf(Inputs, field.Name) < 0 || derived.Contains(field.Name)))
                     field.SetValue(this, 0.0);
-            (type, airPressure, altitude, packageWidth, bypassBlindedSite, bypassMountingEdgeSize, temperature_supplyIn,
-                temperature_exhaustIn, stdAirVolume_supplyIn, airVolume_supplyIn, stdAirVolume_exhaustIn, airVolume_exhaustIn,
-                relHumidity_supplyIn, relHumidity_exhaustIn) = inputs;
+            derived.Clear();
             status = 0;
             errors = new List<Message>();
             warnings = new List<Message>();
@@ -125,14 +126,22 @@ namespace RekPlus
             return balanced ? 2 * eff / (1 + eff) : (f - 1) / (f - ratio);
         }
 
+        private static double Derive(Recuperator r, string input, double value)
+        {
+            r.derived.Add(input);
+            return value;
+        }
+
         public static void Process(Recuperator r, int packages)
         {
             if (r.airPressure <= 0)
-                r.airPressure = 101325.0 * Math.Pow(1 - 2.25577e-5 * r.altitude, 5.2559);
+                r.airPressure = Derive(r, "airPressure", 101325.0 * Math.Pow(1 - 2.25577e-5 * r.altitude, 5.2559));
             double p = r.airPressure;
             double rhoS = Density(p, r.temperature_supplyIn), rhoE = Density(p, r.temperature_exhaustIn);
-            if (r.airVolume_supplyIn > 0) r.stdAirVolume_supplyIn = r.airVolume_supplyIn * rhoS / 1.2; else r.airVolume_supplyIn = r.stdAirVolume_supplyIn * 1.2 / rhoS;
-            if (r.airVolume_exhaustIn > 0) r.stdAirVolume_exhaustIn = r.airVolume_exhaustIn * rhoE / 1.2; else r.airVolume_exhaustIn = r.stdAirVolume_exhaustIn * 1.2 / rhoE;
+            if (r.airVolume_supplyIn > 0) r.stdAirVolume_supplyIn = Derive(r, "stdAirVolume_supplyIn", r.airVolume_supplyIn * rhoS / 1.2);
+            else r.airVolume_supplyIn = Derive(r, "airVolume_supplyIn", r.stdAirVolume_supplyIn * 1.2 / rhoS);
+            if (r.airVolume_exhaustIn > 0) r.stdAirVolume_exhaustIn = Derive(r, "stdAirVolume_exhaustIn", r.airVolume_exhaustIn * rhoE / 1.2);
+            else r.airVolume_exhaustIn = Derive(r, "airVolume_exhaustIn", r.stdAirVolume_exhaustIn * 1.2 / rhoE);
             if (!(r.airVolume_supplyIn > 0)) r.errors.Add(new Message(1));
             if (!(r.airVolume_exhaustIn > 0)) r.errors.Add(new Message(2));
             if (!(r.packageWidth > 0)) r.errors.Add(new Message(3));
