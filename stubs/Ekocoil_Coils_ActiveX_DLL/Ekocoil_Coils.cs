@@ -98,9 +98,9 @@ namespace Ekocoil_Coils_ActiveX_DLL
                 CalculatePair();
                 return;
             }
-            for (int i = 1; i <= 2; i++)
-                if (Get("ILTVIR", i) > 0 || i == 1)
-                    CalculateAlone(i);
+            CalculateAlone(1);
+            if (ILTVIR2 > 0)
+                CalculateAlone(2);
         }
 
         private void CalculateAlone(int i)
@@ -204,12 +204,11 @@ namespace Ekocoil_Coils_ActiveX_DLL
             double fluidVelocity = fluidMass / density / (Get("KIERROT", i) * tubeArea);
             double circuitLength = tubes * length / Get("KIERROT", i);
             double tAirIn = Get("TULIT", i), tAirOut = tAirIn + capacity / airRate;
-            double moisture = 0.622 * Get("TULIK", i) / 100.0 * Saturation(tAirIn) / (101325.0 - Get("TULIK", i) / 100.0 * Saturation(tAirIn));
             double glycol = siirtoaine == 0 ? 0 : LIUPI;
 
             Set("TEHO", i, capacity);
             Set("LAHIT", i, tAirOut);
-            Set("LAHIK", i, Math.Min(100.0, moisture * 101325.0 / ((0.622 + moisture) * Saturation(tAirOut)) * 100.0));
+            Set("LAHIK", i, Math.Min(100.0, Get("TULIK", i) * Saturation(tAirIn) / Saturation(tAirOut)));   // same moisture, dry coil
             Set("NETVIR", i, fluidMass / density * 1000.0);
             if (i == 1)
                 NEMVIR1 = (float)fluidMass;

@@ -6,7 +6,6 @@
 //   {"Fans":[{"Fan","Speed_rpm","AirFlow_m3h","Pressure_Pa","Efficiency","ShaftPower_kW"}...]}
 // or {"Error":"..."} when the request can't be read or no fan fits.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -56,17 +55,16 @@ namespace PluginLib
                 return;
             }
 
-            var fits = new List<object>();
-            foreach (var fan in Fans.Select(f => new { Fan = f, Point = Select(f, airFlow, pressure) }).Where(f => f.Point != null).OrderBy(f => f.Point[2]).Take(maxResults))
-                fits.Add(new
+            var fits = Fans.Select(f => new { Fan = f, Point = Select(f, airFlow, pressure) }).Where(f => f.Point != null).OrderBy(f => f.Point[2]).Take(maxResults)
+                .Select(f => new
                 {
-                    Fan = fan.Fan.Name,
-                    Speed_rpm = Math.Round(fan.Point[0]),
+                    Fan = f.Fan.Name,
+                    Speed_rpm = Math.Round(f.Point[0]),
                     AirFlow_m3h = airFlow,
                     Pressure_Pa = pressure,
-                    Efficiency = Math.Round(fan.Point[1], 3),
-                    ShaftPower_kW = Math.Round(fan.Point[2], 3)
-                });
+                    Efficiency = Math.Round(f.Point[1], 3),
+                    ShaftPower_kW = Math.Round(f.Point[2], 3)
+                }).ToList();
             selected = fits.Count > 0
                 ? JsonConvert.SerializeObject(new { Fans = fits })
                 : JsonConvert.SerializeObject(new { Error = "No fan fits " + airFlow + " m3/h at " + pressure + " Pa." });
