@@ -11,6 +11,8 @@ namespace Program.Tests
         private readonly Process _process;
         private readonly bool _base64;
 
+        public string WorkingDirectory => _process.StartInfo.WorkingDirectory;
+
         public ProgramRunner(string partFolder, string assemblyName, bool base64 = true)
         {
             string testDir = AppContext.BaseDirectory;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -114,10 +115,10 @@ namespace Program.Tests
         public void CalritixCalculatesFansFromTheNativeLibrary()
         {
             using var program = new ProgramRunner("005_CYBERAEXE", "CALRITIX");
-            string Command(string options, string key, int fans, string input) =>
+            string Command(string options, string key, int fans, string input, string path = ".") =>
                 "CALC|1.0.0" + options + "@@@" + JsonConvert.SerializeObject(new Dictionary<string, string>
                 {
-                    ["SET_XML_PATH_PC"] = ".", ["KEY"] = key, ["NUMBEROFFANS"] = fans.ToString(),
+                    ["SET_XML_PATH_PC"] = path, ["KEY"] = key, ["NUMBEROFFANS"] = fans.ToString(),
                     [fans == 1 ? "GET_CALCULATION_FANMOTOR" : "CALCULATE_FANGRID"] = input
                 });
 
@@ -126,6 +127,9 @@ namespace Program.Tests
             var high = Strings(program.Send(Command("", "K3G355-AY", 1, "{\"0\":3000,\"1\":500}")));
             var grid = Strings(program.Send(Command("", "1003", 2, "FAN=1003;COUNT=2;AIRFLOW=12000;PRESSURE=600")));
             var unknown = Strings(program.Send(Command("", "9999", 1, "{\"0\":3000,\"1\":300}")));
+            var wrongPath = Strings(program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}", "no-such-folder")));
+            string wrongPathLog = File.ReadAllText(Path.Combine(program.WorkingDirectory, "CALRITIX_Error.txt"));
+            var pathAgain = Strings(program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}")));
 
             Assert.Equal(new[] { "GET_PRODUCTS_PC" }, products.Keys);
             Assert.Contains("K3G355-AY", products["GET_PRODUCTS_PC"]);
@@ -140,6 +144,9 @@ namespace Program.Tests
             Assert.Equal("0", (string)gridOutput["STATUS"]);
             Assert.Contains("AIRFLOW_PER_FAN=6000.0", (string)gridOutput["OUTPUT"]);
             Assert.Equal(1, JsonConvert.DeserializeObject<Dictionary<string, double>>(unknown["GET_CALCULATION_FANMOTOR"])["STATUS"]);
+            Assert.Empty(wrongPath);
+            Assert.Equal("SET_XML_PATH_PC returned error: 1", wrongPathLog);
+            Assert.Equal(products, pathAgain);                               // the corrected path is set again
         }
 
         [Fact]

@@ -202,7 +202,11 @@ namespace CYBERA.EXE
                 {
                     RememberInput_SetXMLPath = SET_XML_PATH_PC_input_string;
                 }
-                return 0;
+                else
+                {
+                    RememberInput_SetXMLPath = "";
+                }
+                return result;
             }
 
             private static int GetManufacturerProductCodes()
