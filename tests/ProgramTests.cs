@@ -18,12 +18,12 @@ namespace Program.Tests
         private static Dictionary<string, string> Strings(string json) => JsonConvert.DeserializeObject<Dictionary<string, string>>(json);
 
         [Theory]
-        [InlineData("001_CYBERAHelper", "ALVILOR", true)]
+        [InlineData("001_ALVILOR", "ALVILOR", true)]
         [InlineData("002_TALNELIX", "TALNELIX", false)]
         [InlineData("003_NORTAZA", "NORTAZA", true)]
-        [InlineData("004_Source", "DRAVERIO", true)]
-        [InlineData("005_CYBERAEXE", "CALRITIX", true)]
-        [InlineData("007_CYBERAEXE", "BELVIZO", true)]
+        [InlineData("004_DRAVERIO", "DRAVERIO", true)]
+        [InlineData("005_CALRITIX", "CALRITIX", true)]
+        [InlineData("007_BELVIZO", "BELVIZO", true)]
         public void WrongCommandsAreAnsweredWithErrors(string folder, string name, bool base64)
         {
             using var program = new ProgramRunner(folder, name, base64);
@@ -35,7 +35,7 @@ namespace Program.Tests
         [Fact]
         public void AlvilorCalculatesTheCoil()
         {
-            using var program = new ProgramRunner("001_CYBERAHelper", "ALVILOR");
+            using var program = new ProgramRunner("001_ALVILOR", "ALVILOR");
             const string geometry = "\"3\":\"60\",\"4\":\"40\",\"5\":\"600\",\"6\":\"1000,0\",\"7\":3,\"8\":\"2,5\",\"9\":8";
             JObject small = JObject.Parse(program.Send("CALC|1.0.0@@@{\"0\":2,\"1\":\"3600\",\"2\":\"-10,0\"," + geometry + "}"));
             JObject large = JObject.Parse(program.Send("CALC|1.0.0@@@{\"0\":1,\"1\":\"7200\",\"2\":\"-10,0\"," + geometry + "}"));
@@ -95,7 +95,7 @@ namespace Program.Tests
         [Fact]
         public void DraverioCalculatesSingleAndCombinedPlateExchangers()
         {
-            using var program = new ProgramRunner("004_Source", "DRAVERIO");
+            using var program = new ProgramRunner("004_DRAVERIO", "DRAVERIO");
             const string input = "\"type\":\"1\",\"airPressure\":\"101325\",\"packageWidth\":\"600\",\"temperature_supplyIn\":\"-15\",\"temperature_exhaustIn\":\"22\",\"airVolume_supplyIn\":\"1,2\",\"airVolume_exhaustIn\":\"1,2\",\"relHumidity_supplyIn\":\"80\",\"relHumidity_exhaustIn\":\"45\"";
             var single = Strings(program.Send("CALC|1.0.0@@@{" + input + "}"));
             var combi = Strings(program.Send("CALC|1.0.0@@@{" + input + ",\"Combi\":\"1\"}"));
@@ -114,7 +114,7 @@ namespace Program.Tests
         [Fact]
         public void CalritixCalculatesFansFromTheNativeLibrary()
         {
-            using var program = new ProgramRunner("005_CYBERAEXE", "CALRITIX");
+            using var program = new ProgramRunner("005_CALRITIX", "CALRITIX");
             string Command(string options, string key, int fans, string input, string path = ".") =>
                 "CALC|1.0.0" + options + "@@@" + JsonConvert.SerializeObject(new Dictionary<string, string>
                 {
@@ -152,7 +152,7 @@ namespace Program.Tests
         [Fact]
         public void BelvizoCalculatesCoilsAndCoilPairs()
         {
-            using var program = new ProgramRunner("007_CYBERAEXE", "BELVIZO");
+            using var program = new ProgramRunner("007_BELVIZO", "BELVIZO");
             const string coil = "\"TULIK1\":80,\"TULNT1\":60,\"LAHNT1\":40,\"OTKO1\":600,\"OTPI1\":1000,\"RIVISYYS1\":3,\"KIERROT1\":8,\"LAJA1\":2.5";
             var small = JsonConvert.DeserializeObject<Dictionary<string, float>>(program.Send("CALC|1.0.0@@@{\"ILTVIR1\":1.0,\"TULIT1\":-10," + coil + "}"));
             var large = JsonConvert.DeserializeObject<Dictionary<string, float>>(program.Send("CALC|1.0.0@@@{\"ILTVIR1\":2.0,\"TULIT1\":-10," + coil + "}"));
