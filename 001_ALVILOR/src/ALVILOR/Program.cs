@@ -9,7 +9,6 @@ namespace ALVILOR
     {
         public static DateTime LastLive = DateTime.UtcNow;
         public static TimeSpan MaxIdle = new TimeSpan(0, 1, 0);
-        private static object Lock = new object();
         [STAThread]
         public static void Main(string[] args)
         {

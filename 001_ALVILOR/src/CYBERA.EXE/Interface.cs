@@ -35,16 +35,12 @@ namespace CYBERA.EXE
                 }
                 else
                 {
-                    bool success = false;
-                    string errorStr = "#ERROR:MAIN COMMAND PARAMETER 'CALC' UNKNOWN VERSION!";
-                    return errorStr;
+                    return "#ERROR:MAIN COMMAND PARAMETER 'CALC' UNKNOWN VERSION!";
                 }
             }
             else
             {
-                bool success = false;
-                string errorStr = "#ERROR:UNKNOWN COMMAND!";
-                return errorStr;
+                return "#ERROR:UNKNOWN COMMAND!";
             }
         }
         public static class Calc
@@ -56,24 +52,16 @@ namespace CYBERA.EXE
                 int len = 100;
 
                 double[] q = new double[len];
-                for(int i = 0; i < q.Length; i++)
-                {
-                    q[i] = 0;
-                }
-                JObject qJObject;
-                int status;
-
-                qJObject = JObject.Parse(input[1]);
+                JObject qJObject = JObject.Parse(input[1]);
                 for(int i=0; i<len; i++)
                 {
                     string iStr = i.ToString();
                     if (qJObject.ContainsKey(iStr))
                     {
-                        double value = CYBERA.Helper.JSON.JObject_GetValue_Double(qJObject, iStr);
-                        q[i] = value;
+                        q[i] = CYBERA.Helper.JSON.JObject_GetValue_Double(qJObject, iStr);
                     }
                 }
-                status = coil.ClCoil(q);
+                int status = coil.ClCoil(q);
 
                 JObject jObject = new JObject();
                 jObject.Add("Status", status);
@@ -94,7 +82,6 @@ namespace CYBERA.EXE
                     string iStr = i.ToString();
                     jObject.Add(iStr, coil.vRis[i]);
                 }
-
 
                 return jObject.ToString(Newtonsoft.Json.Formatting.None);
 

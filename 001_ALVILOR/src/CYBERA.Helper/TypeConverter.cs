@@ -39,9 +39,7 @@ namespace CYBERA.Helper
         {
             lock (Lock_ToString_String)
             {
-                double valueDouble = TypeConverter.ToDouble(value);
-                string valueString = TypeConverter.ToString(valueDouble, decimals);
-                return (valueString);
+                return TypeConverter.ToString(TypeConverter.ToDouble(value), decimals);
             }
         }
         //
@@ -50,8 +48,7 @@ namespace CYBERA.Helper
         {
             try
             {
-                double valueDd = TypeConverter.ToDouble(value);
-                valueDouble = valueDd;
+                valueDouble = TypeConverter.ToDouble(value);
                 return (true);
             }
             catch (Exception)
