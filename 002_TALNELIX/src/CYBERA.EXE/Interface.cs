@@ -5,8 +5,8 @@ namespace CYBERA.EXE
     {
         public static string Process(string input)
         {
-            var versionSplitter = new string[] { "@@@" };
-            var commands = input.Split(versionSplitter, System.StringSplitOptions.None);
+            var commandSeparator = new string[] { "@@@" };
+            var commands = input.Split(commandSeparator, System.StringSplitOptions.None);
 
             if(commands.Length < 1)
             {                
