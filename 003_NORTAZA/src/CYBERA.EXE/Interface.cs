@@ -16,26 +16,24 @@ namespace CYBERA.EXE
     {
         public static string Process(string input)
         {
-            string[] whole_inputs = input.Split(new string[] { "@@@" }, System.StringSplitOptions.None);
+            string[] commands = input.Split(new string[] { "@@@" }, System.StringSplitOptions.None);
 
-            if (whole_inputs.Length < 1) { string err_msg = "#ERROR:NO COMMANDS!"; return err_msg; }
+            if (commands.Length < 1) { return "#ERROR:NO COMMANDS!"; }
 
-            string[] single_input_0 = whole_inputs[0].Split('|');
+            string[] mainCommand = commands[0].Split('|');
 
-            if (single_input_0.Length < 1) { string err_msg = "#ERROR:NO MAIN COMMAND!"; return err_msg; }
-            else if (single_input_0[0] == "CALC")
+            if (mainCommand.Length < 1) { return "#ERROR:NO MAIN COMMAND!"; }
+            else if (mainCommand[0] == "CALC")
             {
-                if (single_input_0.Length < 2) { string err_msg = "#ERROR:NO MAIN COMMAND PARAMETER!"; return err_msg; }
-                else if (single_input_0[1] == "1.0.0")
+                if (mainCommand.Length < 2) { return "#ERROR:NO MAIN COMMAND PARAMETER!"; }
+                else if (mainCommand[1] == "1.0.0")
                 {
-                    return Calc.V_1_0_0(whole_inputs);
-
+                    return Calc.V_1_0_0(commands);
                 }
-                else { string err_msg = "#ERROR:MAIN COMMAND PARAMETER 'CALC' UNKNOWN VERSION!"; return err_msg; }
+                else { return "#ERROR:MAIN COMMAND PARAMETER 'CALC' UNKNOWN VERSION!"; }
             }
 
-            string err_msg_1 = "#ERROR:UNKNOWN COMMAND!";
-            return err_msg_1;
+            return "#ERROR:UNKNOWN COMMAND!";
         }
 
         public static class Calc
@@ -177,9 +175,7 @@ namespace CYBERA.EXE
                     {
                         double PressureAfterSupply = PressureBeforeSupply - result.S_PressureDrop.Value;
                         double PressureAfterExtract = PressureBeforeExtract;
-                        double value = PressureAfterSupply - PressureAfterExtract;
-
-                        data.PressureDifference = value;
+                        data.PressureDifference = PressureAfterSupply - PressureAfterExtract;
                         result = eriRheCalculator.Calculate(data);
 
                         dict_output.Add("EATR", TypeConverter.ToString(result.EATR, 5));

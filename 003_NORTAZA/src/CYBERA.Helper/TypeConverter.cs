@@ -52,9 +52,7 @@ namespace CYBERA.Helper
         {
             lock (Lock_ToString_String)
             {
-                double d = ToDouble(value);
-                string s = ToString(d, decimals);
-                return s;
+                return ToString(ToDouble(value), decimals);
             }
         }
 

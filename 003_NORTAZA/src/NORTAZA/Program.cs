@@ -47,9 +47,8 @@ namespace NORTAZA
                     }
                     else
                     {
-                        var t1 = DateTime.UtcNow;
-                        var t2 = t1.Subtract(Program.LastLive);
-                        if (t2 > MaxIdle)
+                        var idle = DateTime.UtcNow.Subtract(Program.LastLive);
+                        if (idle > MaxIdle)
                         {
                             Program.Exit();
                         }
