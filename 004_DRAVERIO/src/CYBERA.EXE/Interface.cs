@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using CYBERA.Helper;
 using Newtonsoft.Json;
 using RekPlus;
-using System.Security.Cryptography.X509Certificates;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
@@ -30,8 +28,8 @@ namespace CYBERA.EXE
     {
         public static string Process( string input )
         {
-            string[] commandSeperator = new string[] { "@@@" };
-            string[] commands = input.Split(commandSeperator, StringSplitOptions.None);
+            string[] commandSeparator = new string[] { "@@@" };
+            string[] commands = input.Split(commandSeparator, StringSplitOptions.None);
 
             if (commands.Length < 1)
             {
@@ -152,24 +150,22 @@ namespace CYBERA.EXE
                     Recup.solve_bypassWidth();
                 }
 
-
-
                 inputs.Clear();
                 inputs.Add("status", TypeConverter.ToString((int)Recup.status));
-                string hr_str = "";
-                foreach(Message M in Recup.errors)
+                string errorIds = "";
+                foreach(Message error in Recup.errors)
                 {
-                    hr_str += TypeConverter.ToString((int)M.id);
-                    hr_str += "|";
+                    errorIds += TypeConverter.ToString((int)error.id);
+                    errorIds += "|";
                 }
-                inputs.Add("errors", hr_str);
-                string ast_str = "";
-                foreach (Message M in Recup.warnings)
+                inputs.Add("errors", errorIds);
+                string warningIds = "";
+                foreach (Message warning in Recup.warnings)
                 {
-                    ast_str += TypeConverter.ToString((int)M.id);
-                    ast_str += "|";
+                    warningIds += TypeConverter.ToString((int)warning.id);
+                    warningIds += "|";
                 }
-                inputs.Add("warnings", ast_str);
+                inputs.Add("warnings", warningIds);
                 inputs.Add("packageHeight", TypeConverter.ToString(Recup.packageHeight));
                 inputs.Add("packageLength", TypeConverter.ToString(Recup.packageLength));
                 inputs.Add("packageD", TypeConverter.ToString(Recup.packageD));
@@ -228,9 +224,7 @@ namespace CYBERA.EXE
                 inputs.Add("airVolume_supplyIn_kgh", TypeConverter.ToString(Recup.airVolume_supplyIn_kgh, 3));
                 inputs.Add("airVolume_exhaustIn_kgh", TypeConverter.ToString(Recup.airVolume_exhaustIn_kgh, 3));
 
-
-                string json = JsonConvert.SerializeObject(inputs,Formatting.None);
-                return json;
+                return JsonConvert.SerializeObject(inputs,Formatting.None);
             }
         }
     }
