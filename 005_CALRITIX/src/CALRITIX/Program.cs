@@ -4,7 +4,6 @@ using System.Text;
 
 namespace CALRITIX
 {
-    using System;
     public class Program
     {
         public static DateTime LastLive = DateTime.UtcNow;
@@ -66,7 +65,7 @@ namespace CALRITIX
                         TimeSpan timeDifference = CurrentDateTime.Subtract(LastLive);
                         if (timeDifference > MaxIdle)
                         {
-                            // Shutdown applciation
+                            // Shutdown application
                             Exit();
                         }
 

@@ -14,32 +14,32 @@ namespace CYBERA.EXE
         public static string Process(string input)
         {
             // Decode input into its individual parts
-            string[] inputSubs = input.Split(new string[] { "@@@" }, StringSplitOptions.None);
-            if (inputSubs.Length < 1)
+            string[] commands = input.Split(new string[] { "@@@" }, StringSplitOptions.None);
+            if (commands.Length < 1)
             {
                 return "#ERROR:NO COMMANDS!";
             }
-            string[] inputSub1 = inputSubs[0].Split('|');
-            if (inputSub1.Length < 1)
+            string[] mainCommand = commands[0].Split('|');
+            if (mainCommand.Length < 1)
             {
                 return "#ERROR:NO MAIN COMMAND!";
             }
             // Check MAIN COMMAND
-            if (inputSub1[0] == "CALC")
+            if (mainCommand[0] == "CALC")
             {
                 // Check if version number is found
-                if (inputSub1.Length < 2)
+                if (mainCommand.Length < 2)
                 {
                     return "#ERROR:NO MAIN COMMAND PARAMETER!";
                 }
 
-                if (inputSub1[1] == "1.0.0")
+                if (mainCommand[1] == "1.0.0")
                 {
-                    return V_1_0_0(inputSubs);
+                    return V_1_0_0(commands);
                 }
                 else
                 {
-                    return "#ERROR:MAIN COMMAND PARAMETER '" + inputSub1[0] + "' UNKNOWN VERSION!";
+                    return "#ERROR:MAIN COMMAND PARAMETER '" + mainCommand[0] + "' UNKNOWN VERSION!";
                 }
             }
             else
@@ -85,17 +85,15 @@ namespace CYBERA.EXE
             // MAIN COMMAND 'CALC' VERSION 1
             public static string V_1_0_0(string[] input)
             {
-                string[] inputSub1 = input[0].Split('|');
-
-                string strDllInput = input[1];
+                string[] mainCommand = input[0].Split('|');
 
                 DllOutput = new Dictionary<string, string>();
 
-                DeserializeDllInput(strDllInput);
+                DeserializeDllInput(input[1]);
 
                 CheckPreRequisities();
 
-                if (inputSub1.Length >= 3 && inputSub1[2] == "GETONLYPRODUCTCODES")
+                if (mainCommand.Length >= 3 && mainCommand[2] == "GETONLYPRODUCTCODES")
                 {
                     return JsonConvert.SerializeObject(DllOutput, Formatting.None);
                 }
@@ -195,9 +193,7 @@ namespace CYBERA.EXE
             // Helper functions for prerequsities
             private static int SetXMLPath()
             {
-                int result = 0;
-
-                result = SET_XML_PATH_PC(SET_XML_PATH_PC_input_string);
+                int result = SET_XML_PATH_PC(SET_XML_PATH_PC_input_string);
                 if (result == 0)
                 {
                     RememberInput_SetXMLPath = SET_XML_PATH_PC_input_string;
@@ -252,8 +248,6 @@ namespace CYBERA.EXE
 
             public static int GET_CALCULATION_FANMOTOR()
             {
-                int result = 0;
-
                 // Deserialize the JSON string into a dictionary
                 Dictionary<string, double> sourceJSONDictionary = JsonConvert.DeserializeObject<Dictionary<string, double>>(GET_CALCULATION_FANMOTOR_input_JSON);
 
@@ -285,7 +279,7 @@ namespace CYBERA.EXE
                 double[] Output1 = new double[100];
 
                 // Call GET_CALCULATION_FANMOTOR function
-                result = GET_CALCULATION_FANMOTOR(s1, s2, Input1, Key1, z1, z2, Output1);
+                int result = GET_CALCULATION_FANMOTOR(s1, s2, Input1, Key1, z1, z2, Output1);
 
                 // Fill JSON
                 Dictionary<string, double> outputDictionary = new Dictionary<string, double>();
@@ -302,8 +296,6 @@ namespace CYBERA.EXE
 
             public static int GET_STANDARDS_FANMOTOR()
             {
-                int result = 0;
-
                 System.Text.StringBuilder keyStandards1 = new StringBuilder(Key_input_string);
                 int zStandards1 = 0;
                 int zStandards2 = 0;
@@ -313,7 +305,7 @@ namespace CYBERA.EXE
                 StringBuilder protection = new StringBuilder();
                 double[] pOutputStandards1 = new double[100];
 
-                result = GET_STANDARDS_FANMOTOR(keyStandards1, size, typ, isoclass, protection, zStandards1, zStandards2, pOutputStandards1);
+                int result = GET_STANDARDS_FANMOTOR(keyStandards1, size, typ, isoclass, protection, zStandards1, zStandards2, pOutputStandards1);
 
                 // Fill JSON
                 Dictionary<string, double> outputDictionary = new Dictionary<string, double>();
@@ -330,15 +322,11 @@ namespace CYBERA.EXE
 
             public static int GET_TECHNICAL_DATA_PC()
             {
-                int result = 0;
-
-                string fanDescription = Key_input_string;
-
                 // create and initialize buffer
                 string buffer = new string('\0', 4000);
 
                 // call GET_TECHNICAL_DATA_PC
-                result = GET_TECHNICAL_DATA_PC(fanDescription, ref buffer);
+                int result = GET_TECHNICAL_DATA_PC(Key_input_string, ref buffer);
 
                 Dictionary<string, string> outputDictionary = new Dictionary<string, string>();
                 outputDictionary.Add("OUTPUT", buffer);
@@ -351,13 +339,11 @@ namespace CYBERA.EXE
 
             public static int CALCULATE_FANGRID()
             {
-                int result = 0;
-
                 // create and initialize buffer
                 string buffer = new string('\0', 1000000);
 
                 // call CALCULATE_FANGRID
-                result = CALCULATE_FANGRID(CALCULATE_FANGRID_input_string, ref buffer);
+                int result = CALCULATE_FANGRID(CALCULATE_FANGRID_input_string, ref buffer);
 
                 Dictionary<string, string> outputDictionary = new Dictionary<string, string>();
                 outputDictionary.Add("OUTPUT", buffer);
