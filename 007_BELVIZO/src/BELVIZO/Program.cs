@@ -10,14 +10,13 @@ namespace BELVIZO
     {
         public static DateTime LastLive = DateTime.UtcNow;
         public static TimeSpan MaxIdle = new TimeSpan(0, 1, 0);
-        static object Lock = new object();
         [STAThread]
         public static void Main(string[] args)
         {
             try
             {
                 Console.InputEncoding = Encoding.UTF8;
- Console.OutputEncoding = Encoding.UTF8;
+                Console.OutputEncoding = Encoding.UTF8;
 
                 var size = 20000;
                 var buffer = new byte[size];
@@ -31,28 +30,24 @@ namespace BELVIZO
                 int sleep = 0;
                 while (true)
                 {
-                    string s0 = Console.In.ReadLine();
-                    string s1 = Base64Decode(s0);
-                    if (s1 != null && s1 != "")
+                    string input = Base64Decode(Console.In.ReadLine());
+                    if (input != null && input != "")
                     {
-                        string s2 = Interface.Process(s1);
-                        string s3 = Base64Encode(s2);
-                        Console.Out.WriteLine(s3);
+                        string output = Base64Encode(Interface.Process(input));
+                        Console.Out.WriteLine(output);
                         Console.Out.Flush();
                         sleep = 0;
                         LastLive = DateTime.UtcNow;
                     }
                     else
                     {
-                        var t = DateTime.UtcNow;
-                        var d = t.Subtract(LastLive);
-                        if (d > MaxIdle)
+                        var idle = DateTime.UtcNow.Subtract(LastLive);
+                        if (idle > MaxIdle)
                         {
                             Exit();
                         }
                         AdjustSleep(ref sleep);
                         Thread.Sleep(sleep);
-                        continue;
                     }
                 }
             }
@@ -64,23 +59,18 @@ namespace BELVIZO
 
         public static void AdjustSleep(ref int sleep)
         {
-
-
             sleep = sleep + 1;
             if (sleep > 10)
             {
                 sleep = 10;
             }
-
         }
-
 
         public static void Exit()
         {
-                Initialize.Stop();
-                Environment.Exit(0);
+            Initialize.Stop();
+            Environment.Exit(0);
         }
-
 
         private static string Base64Encode(string plainText)
         {

@@ -1,11 +1,9 @@
 using System.IO;
-using System.Xml.Serialization;
-namespace CYBERA.Helper
 
+namespace CYBERA.Helper
 {
     public static class Log
     {
-
         public static int Message(string message)
         {
             File.WriteAllText("BELVIZO_Message.txt", message);
