@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
 
 namespace Evraria.Entities
 {
@@ -56,7 +55,6 @@ namespace Evraria.Entities
             set;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public PriceOutdataType()
         {
         }
