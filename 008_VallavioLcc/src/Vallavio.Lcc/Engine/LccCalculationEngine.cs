@@ -53,7 +53,7 @@ namespace Vallavio.Lcc.Engine
                 // Skip hour if AHU is OFF (both fractions are 0)
                 if (exhaustFraction == 0 && supplyFraction == 0)
                 {
-                    state.Trace?.AppendLine($"[ENGINE] AHU OFF this hour — skipping all functions");
+                    state.Trace?.AppendLine("[ENGINE] AHU OFF this hour — skipping all functions");
                     accumulator.AccumulateHour(state, ahu);
                     if (isTraceHour) traceOutput = state.Trace.ToString();
                     continue;
@@ -71,7 +71,7 @@ namespace Vallavio.Lcc.Engine
 
                 state.Trace?.AppendLine($"[ENGINE] Climate: tODA={state.tODA_j:F2}°C, xODA={state.xODA_j:F6}kg/kg");
                 state.Trace?.AppendLine($"[ENGINE] Scenario: tSUP={state.tSUP_j:F2}°C, tETA={state.tETA_j:F2}°C, xSUP={state.xSUP_j:F6}kg/kg, xETA={state.xETA_j:F6}kg/kg");
-                state.Trace?.AppendLine($"[ENGINE] --- Component chain start ---");
+                state.Trace?.AppendLine("[ENGINE] --- Component chain start ---");
 
                 foreach (var step in configDef.Steps)
                 {

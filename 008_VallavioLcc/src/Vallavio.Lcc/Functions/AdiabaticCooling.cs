@@ -1,5 +1,5 @@
 using Vallavio.Lcc.Models;
-using Vallavio.Lcc.Psychrometrics;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 using System;
 
 namespace Vallavio.Lcc.Functions
@@ -55,7 +55,7 @@ namespace Vallavio.Lcc.Functions
 
             double xEHA = hh * (xSat - x1) + x1;
             double xEHA_orig = xEHA;
-            double tEHA = (h1 - xEHA * 2501.0) / (1.006 + xEHA * 1.86);
+            double tEHA = (h1 - xEHA * R) / (Cp + xEHA * Cm);
 
             state.Trace?.AppendLine(string.Format("[ADC]   Humidified exhaust: x2={0:F6} kg/kg, t2={1:F2} °C", xEHA, tEHA));
 
@@ -84,7 +84,7 @@ namespace Vallavio.Lcc.Functions
                 {
                     tEHA = toda + (tTarget - toda) / etaT;
                     t22_ac = tTarget;
-                    xEHA = (h1 - 1.006 * tEHA) / (2501.0 + 1.86 * tEHA);
+                    xEHA = (h1 - Cp * tEHA) / (R + Cm * tEHA);
                     state.Trace?.AppendLine(string.Format("[ADC]   Over-cooling correction: eta_t={0:F4}, t2 corrected={1:F2} °C, t22={2:F2} °C", etaT, tEHA, t22_ac));
                 }
             }
@@ -92,7 +92,7 @@ namespace Vallavio.Lcc.Functions
             double xOutCorrected = xoda;
 
             double PAC = 1.2072 * state.qv2_j * (toda - t22_ac);
-            double Wc_adc = 1.2 * state.qv1_j * (xEHA - x1) * ahu.F * 3600.0;
+            double Wc_adc = RhoS * state.qv1_j * (xEHA - x1) * ahu.F * 3600.0;
 
             double deltaHumidAdc = xEHA_orig - x1;
             double PelPumpAdc = 0;

@@ -1,5 +1,5 @@
 using Vallavio.Lcc.Models;
-using Vallavio.Lcc.Psychrometrics;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 using System;
 
 namespace Vallavio.Lcc.Functions
@@ -30,8 +30,8 @@ namespace Vallavio.Lcc.Functions
             double deltaX = xRequired - x1;
             state.Trace?.AppendLine(string.Format("[HUM-AD] ACTIVE: deltaX = {0:F6}-{1:F6} = {2:F6} kg/kg  {{Annex 4.6, p.73}}", xRequired, x1, deltaX));
 
-            state.Pt_hu_j = 1.2 * state.qv2_j * deltaX * 2450.0;
-            double Wc = 1.2 * state.qv2_j * deltaX;
+            state.Pt_hu_j = RhoS * state.qv2_j * deltaX * 2450.0;
+            double Wc = RhoS * state.qv2_j * deltaX;
             state.Wc_humAd_j = Wc * ahu.F * 3600.0;
 
             double denominator = xRequired - ahu.XODA_DW;

@@ -1,5 +1,5 @@
 using Vallavio.Lcc.Models;
-using Vallavio.Lcc.Psychrometrics;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 using System;
 
 namespace Vallavio.Lcc.Functions
@@ -64,7 +64,7 @@ namespace Vallavio.Lcc.Functions
             double h1 = Psychrometrics.Psychrometrics.Enthalpy(t1_j, x1_j);
             double h22 = Psychrometrics.Psychrometrics.Enthalpy(t2Target, x22);
 
-            state.Pc_j = 1.2 * state.qv2_j * (h1 - h22);
+            state.Pc_j = RhoS * state.qv2_j * (h1 - h22);
             state.tCC_out_j = t2Target;
             state.xCC_out_j = x22;
             state.PRH_Sr_j = 0;
@@ -111,7 +111,7 @@ namespace Vallavio.Lcc.Functions
             double h1 = Psychrometrics.Psychrometrics.Enthalpy(t1_j, x1_j);
             double h2Sat = Psychrometrics.Psychrometrics.Enthalpy(t2Sat, x2_target);
 
-            state.Pc_j = 1.2 * state.qv2_j * (h1 - h2Sat);
+            state.Pc_j = RhoS * state.qv2_j * (h1 - h2Sat);
             state.Trace?.AppendLine(string.Format("[CC]   Pc={0:F2} kW", state.Pc_j));
 
             double tTarget = state.tSUP_j - state.dtFAN2_j;

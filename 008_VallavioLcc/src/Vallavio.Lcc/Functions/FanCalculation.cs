@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Vallavio.Lcc.Models;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 
 namespace Vallavio.Lcc.Functions
 {
@@ -79,11 +80,11 @@ namespace Vallavio.Lcc.Functions
 
             if (state.qv2_j > 0)
             {
-                state.dtFAN2_j = state.Pel_FAN2_j / (state.qv2_j * 1.2 * 1.006);
+                state.dtFAN2_j = state.Pel_FAN2_j / (state.qv2_j * RhoS * Cp);
             }
             if (state.qv1_j > 0)
             {
-                state.dtFAN1_j = state.Pel_FAN1_j / (state.qv1_j * 1.2 * 1.006);
+                state.dtFAN1_j = state.Pel_FAN1_j / (state.qv1_j * RhoS * Cp);
             }
 
             state.Trace?.AppendLine(string.Format(
@@ -99,19 +100,18 @@ namespace Vallavio.Lcc.Functions
             double ps_fan1 = ahu.Pext1Nom * Math.Pow(flowRatio1, 2.0)
                            + ahu.Pint1Nom * Math.Pow(flowRatio1, 1.4);
 
-            double Pel1_sec = CalculateSecondaryPoint(
+            state.Pel_FAN1_j = CalculateSecondaryPoint(
                 ahu.Qv1Nom, ahu.Pext1Nom + ahu.Pint1Nom, ahu.PelFan1Nom, ahu.PmotRated1,
                 state.qv1_j, ps_fan1,
                 ahu.MotorType1 == MotorType.PermanentMagnet, state.Trace);
 
-            state.Pel_FAN1_j = Pel1_sec;
             state.Trace?.AppendLine(string.Format(
                 "[FAN]   Exhaust: flowRatio={0:F4}, ps_FAN1={1:F0} Pa, Pel_FAN1={2:F2} kW",
                 flowRatio1, ps_fan1, state.Pel_FAN1_j));
 
             if (state.qv1_j > 0)
             {
-                state.dtFAN1_j = state.Pel_FAN1_j / (state.qv1_j * 1.2 * 1.006);
+                state.dtFAN1_j = state.Pel_FAN1_j / (state.qv1_j * RhoS * Cp);
             }
 
             // Supply FAN2
@@ -155,7 +155,7 @@ namespace Vallavio.Lcc.Functions
 
             if (state.qv2_j > 0)
             {
-                state.dtFAN2_j = state.Pel_FAN2_j / (state.qv2_j * 1.2 * 1.006);
+                state.dtFAN2_j = state.Pel_FAN2_j / (state.qv2_j * RhoS * Cp);
             }
 
             state.Trace?.AppendLine(string.Format(
@@ -204,19 +204,13 @@ namespace Vallavio.Lcc.Functions
             double C = (1.0 - A) / (B + 1.0);
 
             // Step 8: eta_m  [Annex 4.10, p.101]
-            double etaM;
-            {
-                double denom = B + Lm + C * Lm * Lm;
-                etaM = denom > 1e-15 ? etaMreg * (A * Lm) / denom : etaMreg;
-            }
+            double denom = B + Lm + C * Lm * Lm;
+            double etaM = denom > 1e-15 ? etaMreg * (A * Lm) / denom : etaMreg;
             trace?.AppendLine(string.Format(
                 "[FAN]     SecPt Step 8: eta_m={0:F4}", etaM));
 
             // Step 9: eta_c  [Annex 4.10, p.111]
-            double etac;
-            {
-                etac = etaMreg > 1e-15 ? 1.02 * Pmotor / etaMreg : 1.02 * Pmotor;
-            }
+            double etac = etaMreg > 1e-15 ? 1.02 * Pmotor / etaMreg : 1.02 * Pmotor;
 
             // Step 10: Pel_Cmax  [Annex 4.10, p.97]
             double PelCmax = etaM * etac;
@@ -228,11 +222,7 @@ namespace Vallavio.Lcc.Functions
             double D = CalculateCoefficientE(etac) + LCmax;
 
             // Step 13: eta_mc  [Annex 4.10, p.100]
-            double etaMC;
-            {
-                double d13 = D > 1e-15 ? etaM * (ktem * LCmax) / D : etaM;
-                etaMC = d13;
-            }
+            double etaMC = D > 1e-15 ? etaM * (ktem * LCmax) / D : etaM;
             trace?.AppendLine(string.Format(
                 "[FAN]     SecPt Step 13: eta_mc={0:F4}", etaMC));
 

@@ -1,4 +1,5 @@
 using Vallavio.Lcc.Models;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 
 namespace Vallavio.Lcc.Functions
 {
@@ -41,12 +42,12 @@ namespace Vallavio.Lcc.Functions
             state.xH_out_j = x1;  // W=const: moisture unchanged in HC
 
             // Ph(S) = rho * Cp * qv2 * (t2 - t1) — Annex 4.4
-            state.Ph_s_j = 1.2 * 1.006
+            state.Ph_s_j = RhoS * Cp
                          * state.qv2_j * (state.tH_out_j - t1);
 
             state.Trace?.AppendLine(string.Format(
                 "[H] ACTIVE: Ph(S) = ρ·Cp·qv2·(t2-t1) = {0:F1}·{1:F3}·{2:F3}·({3:F2}-{4:F2}) = {5:F2} kW [{6}]  {{Annex 4.4, p.65}}",
-                1.2, 1.006,
+                RhoS, Cp,
                 state.qv2_j, state.tH_out_j, t1, state.Ph_s_j,
                 ahu.HeatingSource));
             state.Trace?.AppendLine(string.Format(

@@ -1,6 +1,6 @@
 using System;
 using Vallavio.Lcc.Models;
-using Vallavio.Lcc.Psychrometrics;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 
 namespace Vallavio.Lcc.Functions
 {
@@ -73,7 +73,7 @@ namespace Vallavio.Lcc.Functions
             if (t11 < state.tODA_j && state.tSUP_j < state.tODA_j)
             {
                 state.t22_j = t21 + eta_t * (t11 - t21);
-                state.PHRS_C_j = 1.2 * 1.006 * state.qv2_j * (t21 - state.t22_j);
+                state.PHRS_C_j = RhoS * Cp * state.qv2_j * (t21 - state.t22_j);
                 state.PHRS_H_j = 0;
                 state.PPH_s_j = 0;
 
@@ -126,7 +126,7 @@ namespace Vallavio.Lcc.Functions
                         state.t22_j));
                 }
 
-                state.PHRS_H_j = 1.2 * 1.006 * state.qv2_j * (state.t22_j - t21);
+                state.PHRS_H_j = RhoS * Cp * state.qv2_j * (state.t22_j - t21);
 
                 state.Trace?.AppendLine(string.Format(
                     "[PHE] → Output: t22={0:F2} °C, x22={1:F6} kg/kg, PHRS_H={2:F2} kW (NO-FREEZE)",
@@ -139,13 +139,13 @@ namespace Vallavio.Lcc.Functions
                     "[PHE]   → FREEZE RISK: t12={0:F2} °C <= t12_MIN={1:F2} °C, tODA={2:F2} °C <= -4 °C",
                     t12, t12_MIN, state.tODA_j));
 
-                double PHRS_H_limited = 1.2 * 1.006 * state.qv1_j
+                double PHRS_H_limited = RhoS * Cp * state.qv1_j
                                       * (t11 - t12_MIN);
                 state.PHRS_H_j = PHRS_H_limited;
 
                 if (ahu.PreheaterType == PreheaterType.None)
                 {
-                    state.t22_j = t21 + PHRS_H_limited / (1.2 * 1.006 * state.qv2_j);
+                    state.t22_j = t21 + PHRS_H_limited / (RhoS * Cp * state.qv2_j);
 
                     state.Trace?.AppendLine(string.Format(
                         "[PHE] → Output: t22={0:F2} °C, x22={1:F6} kg/kg, PHRS_H={2:F2} kW, PPH=0 kW (FREEZE, no preheater)",
@@ -154,9 +154,9 @@ namespace Vallavio.Lcc.Functions
                 else
                 {
                     // PPH(S) = rho * Cp * qv2 * (t21_min - t21)
-                    double t21_min = t11 - PHRS_H_limited / (eta_t * 1.2 * 1.006 * state.qv2_j);
-                    state.t22_j = t21_min + PHRS_H_limited / (1.2 * 1.006 * state.qv2_j);
-                    double PPH_raw = 1.2 * 1.006 * state.qv2_j * (t21_min - state.tODA_j);
+                    double t21_min = t11 - PHRS_H_limited / (eta_t * RhoS * Cp * state.qv2_j);
+                    state.t22_j = t21_min + PHRS_H_limited / (RhoS * Cp * state.qv2_j);
+                    double PPH_raw = RhoS * Cp * state.qv2_j * (t21_min - state.tODA_j);
                     state.PPH_s_j = Math.Max(0, PPH_raw);
 
                     state.Trace?.AppendLine(string.Format(

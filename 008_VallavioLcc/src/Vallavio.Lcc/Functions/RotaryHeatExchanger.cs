@@ -1,5 +1,6 @@
 using System;
 using Vallavio.Lcc.Models;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 
 namespace Vallavio.Lcc.Functions
 {
@@ -60,7 +61,7 @@ namespace Vallavio.Lcc.Functions
 
             // Saturation vapor pressure at ODA temp (Pa), Magnus formula
             double pws = 611.2 * Math.Exp(17.62 * state.tODA_j / (243.12 + state.tODA_j));
-            double xwsODA = 0.622 * pws / (101325.0 - pws);
+            double xwsODA = 0.622 * pws / (Patm - pws);
             double condensationPot = xETA - xwsODA;
 
             double fxX;
@@ -106,9 +107,9 @@ namespace Vallavio.Lcc.Functions
 
                 double h21 = Psychrometrics.Psychrometrics.Enthalpy(tODA, xODA);
                 double h22 = Psychrometrics.Psychrometrics.Enthalpy(state.t22_j, state.x22_j);
-                state.PHRS_C_j = 1.2 * state.qv2_j * (h21 - h22);
+                state.PHRS_C_j = RhoS * state.qv2_j * (h21 - h22);
 
-                state.Trace?.AppendLine($"[ROT] SUMMER mode  {{Annex 4.2, p.53}}");
+                state.Trace?.AppendLine("[ROT] SUMMER mode  {Annex 4.2, p.53}");
                 state.Pe_drv_j = ahu.PeDrv;
                 state.Trace?.AppendLine($"[ROT] → Output: t22={state.t22_j:F2} °C, x22={state.x22_j:F6} kg/kg, PHRS_C={state.PHRS_C_j:F2} kW, Pe_drv={state.Pe_drv_j:F2} kW (SUMMER)");
                 state.PHRS_H_j = 0.0;
@@ -153,7 +154,7 @@ namespace Vallavio.Lcc.Functions
 
                 double h22 = Psychrometrics.Psychrometrics.Enthalpy(state.t22_j, state.x22_j);
                 double h21 = Psychrometrics.Psychrometrics.Enthalpy(tODA, xODA);
-                state.PHRS_H_j = 1.2 * state.qv2_j * (h22 - h21);
+                state.PHRS_H_j = RhoS * state.qv2_j * (h22 - h21);
                 state.Trace?.AppendLine($"[ROT]   No-freeze: t22={state.t22_j:F2} °C, x22={state.x22_j:F6} kg/kg, PHRS_H={state.PHRS_H_j:F2} kW");
             }
             else
@@ -163,12 +164,12 @@ namespace Vallavio.Lcc.Functions
                 state.t22_j = tODA + phrsMin / (1.2072 * state.qv2_j);
                 state.x22_j = xODA;
 
-                state.Trace?.AppendLine($"[ROT]   → FREEZE RISK: capacity locked, x22=x21 (no moisture transfer)");
+                state.Trace?.AppendLine("[ROT]   → FREEZE RISK: capacity locked, x22=x21 (no moisture transfer)");
                 state.Trace?.AppendLine($"[ROT]   PHRS_H={state.PHRS_H_j:F2} kW, t22={state.t22_j:F2} °C, t12_MIN={t12_min:F2} °C");
             }
 
             state.Pe_drv_j = ahu.PeDrv;
-            state.MRHU = 1.2 * state.qv2_j * (state.x22_j - xODA) * 3600.0;
+            state.MRHU = RhoS * state.qv2_j * (state.x22_j - xODA) * 3600.0;
             state.Trace?.AppendLine($"[ROT] → Output: t22={state.t22_j:F2} °C, x22={state.x22_j:F6} kg/kg, PHRS_H={state.PHRS_H_j:F2} kW, Pe_drv={state.Pe_drv_j:F2} kW, MRHU={state.MRHU:F2} kg/h (WINTER)");
         }
     }

@@ -51,7 +51,7 @@ namespace Vallavio.Lcc.Functions
                 state.Ppump_j = ahu.PelPumpRac;
                 state.PHRS_H_j = 0.0;
 
-                state.Trace?.AppendLine($"[RAC] SUMMER mode  {{Annex 4.3, p.60}}");
+                state.Trace?.AppendLine("[RAC] SUMMER mode  {Annex 4.3, p.60}");
                 state.Trace?.AppendLine($"[RAC] → Output: t22={state.t22_j:F2} °C, x22={state.x22_j:F6} kg/kg, PHRS_C={state.PHRS_C_j:F2} kW, Ppump={state.Ppump_j:F2} kW (SUMMER)");
                 return;
             }
@@ -60,7 +60,7 @@ namespace Vallavio.Lcc.Functions
             double td11 = Psychrometrics.Psychrometrics.DewPoint(
                 Psychrometrics.Psychrometrics.RelativeHumidity(ahu.XETA_DW, ahu.TETA_DW),
                 ahu.TETA_DW);
-            double t12_MIN = Math.Min(2.0, td11 + 2.0);
+            double t12_MIN = Math.Min(SF, td11 + SF);
 
             // Preliminary outlet temperature
             double t12 = t11 - (state.qv2_j * etaT * (t11 - tODA)) / state.qv1_j;

@@ -1,4 +1,5 @@
 using Vallavio.Lcc.Models;
+using static Vallavio.Lcc.Psychrometrics.Psychrometrics;
 
 namespace Vallavio.Lcc.Functions
 {
@@ -29,7 +30,7 @@ namespace Vallavio.Lcc.Functions
             state.xHumSt_out_j = xSUP;
 
             double deltaX = xSUP - x1;
-            double qS = 1.2 * state.qv2_j * deltaX;
+            double qS = RhoS * state.qv2_j * deltaX;
 
             state.dtSH_j = 150.0 * deltaX + 0.15;
             state.Wc_humSt_j = qS * ahu.F * 3600.0;
