@@ -27,6 +27,7 @@ namespace Program.Tests
         public void WrongCommandsAreAnsweredWithErrors(string folder, string name, bool base64)
         {
             using var program = new ProgramRunner(folder, name, base64);
+            Assert.Equal("#ERROR:NO INPUT DATA!", program.Send("CALC|1.0.0"));            // and the program goes on
             Assert.Equal("#ERROR:UNKNOWN COMMAND!", program.Send("SELECT|1.0.0@@@{}"));
             Assert.Equal("#ERROR:NO MAIN COMMAND PARAMETER!", program.Send("CALC@@@{}"));
             Assert.StartsWith("#ERROR:MAIN COMMAND PARAMETER 'CALC' UNKNOWN VERSION!", program.Send("CALC|2.0.0@@@{}"));

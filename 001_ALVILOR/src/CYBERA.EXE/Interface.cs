@@ -47,6 +47,10 @@ namespace CYBERA.EXE
         {
             public static string V_1_0_0(string[] input)
             {
+                if (input.Length < 2)
+                {
+                    return "#ERROR:NO INPUT DATA!";
+                }
                 DBMDLL.Coil coil = new DBMDLL.Coil();
 
                 int len = 100;

@@ -49,6 +49,10 @@ namespace CYBERA.EXE
             private static PluginLib.PlugInSelect Dll = (PluginLib.PlugInSelect)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("19D8B030-AAA7-4CDA-BCC6-9A154C688413")) ?? typeof(PluginLib.PlugInSelect));
             public static string V_1_0_0(string[] input)
             {
+                if (input.Length < 2)
+                {
+                    return "#ERROR:NO INPUT DATA!";
+                }
                 string selected;
                 Dll.SelectFans(input[1], out selected);
                 return selected;

@@ -74,6 +74,10 @@ namespace CYBERA.EXE
 
             public static string V_1_0_0(string [] input)
             {
+                if (input.Length < 2)
+                {
+                    return "#ERROR:NO INPUT DATA!";
+                }
                 Recup.deleteResults();
 
                 Dictionary<string, string> inputs = JsonConvert.DeserializeObject<Dictionary<string, string>>(input[1]);

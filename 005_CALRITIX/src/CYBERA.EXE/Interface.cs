@@ -85,6 +85,10 @@ namespace CYBERA.EXE
             // MAIN COMMAND 'CALC' VERSION 1
             public static string V_1_0_0(string[] input)
             {
+                if (input.Length < 2)
+                {
+                    return "#ERROR:NO INPUT DATA!";
+                }
                 string[] mainCommand = input[0].Split('|');
 
                 DllOutput = new Dictionary<string, string>();

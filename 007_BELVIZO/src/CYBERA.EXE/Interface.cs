@@ -48,6 +48,10 @@ namespace CYBERA.EXE
             static Ekocoil_Coils Dll = (Ekocoil_Coils)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("6B5D7756-AC80-4F70-A29C-A351AD9AF94A")) ?? typeof(Ekocoil_Coils));
             public static string V_1_0_0(string[] input)
             {
+                if (input.Length < 2)
+                {
+                    return "#ERROR:NO INPUT DATA!";
+                }
                 Dll = (Ekocoil_Coils)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("6B5D7756-AC80-4F70-A29C-A351AD9AF94A")) ?? typeof(Ekocoil_Coils));
                 Dictionary<string, float> Dict = JsonConvert.DeserializeObject<Dictionary<string, float>>(input[1]);
                 if(Dict.ContainsKey("ALIJAAHTYMINEN1"))
