@@ -6,17 +6,17 @@ namespace CYBERA.Helper
     { 
         public static int Message(string message)
         {
-            File.WriteAllText("ALVILOR_Message.txt", message);
+            File.AppendAllLines("ALVILOR_Message.txt", new[] { message });
             return 0;
         }
         public static int Error(string errorMessage)
         {
-            File.WriteAllText("ALVILOR_Error.txt", errorMessage);
+            File.AppendAllLines("ALVILOR_Error.txt", new[] { errorMessage });
             return 0;
         }
         public static int Debug(string debugMessage)
         {
-            File.WriteAllText("ALVILOR_Debug.txt", debugMessage);
+            File.AppendAllLines("ALVILOR_Debug.txt", new[] { debugMessage });
             return 0;
         }
     }

@@ -6,21 +6,21 @@ namespace CYBERA.Helper
     {
         public static int Message(string message)
         {
-            File.WriteAllText("TALNELIX_Message.txt", message);
+            File.AppendAllLines("TALNELIX_Message.txt", new[] { message });
 
             return 0;
         }
 
         public static int Error(string errorMessage)
         {
-            File.WriteAllText("TALNELIX_Error.txt", errorMessage);
+            File.AppendAllLines("TALNELIX_Error.txt", new[] { errorMessage });
 
             return 0;
         }
 
         public static int Debug(string debugMessage)
         {
-            File.WriteAllText("TALNELIX_Debug.txt", debugMessage);
+            File.AppendAllLines("TALNELIX_Debug.txt", new[] { debugMessage });
 
             return 0;
         }

@@ -6,19 +6,19 @@ namespace CYBERA.Helper
     {
         public static int Message(string message)
         {
-            File.WriteAllText("NORTAZA_Message.txt", message);
+            File.AppendAllLines("NORTAZA_Message.txt", new[] { message });
             return 0;
         }
 
         public static int Error(string errorMessage)
         {
-            File.WriteAllText("NORTAZA_Error.txt", errorMessage);
+            File.AppendAllLines("NORTAZA_Error.txt", new[] { errorMessage });
             return 0;
         }
 
         public static int Debug(string debugMessage)
         {
-            File.WriteAllText("NORTAZA_Debug.txt", debugMessage);
+            File.AppendAllLines("NORTAZA_Debug.txt", new[] { debugMessage });
             return 0;
         }
     }

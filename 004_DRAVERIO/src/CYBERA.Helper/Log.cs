@@ -13,7 +13,7 @@ namespace CYBERA.Helper
         /// <param name="message">Message to be written.</param>
         public static int Message(string message)
         {
-            File.WriteAllText("DRAVERIO_Message.txt", message);
+            File.AppendAllLines("DRAVERIO_Message.txt", new[] { message });
             return 0;
         }
 
@@ -23,7 +23,7 @@ namespace CYBERA.Helper
         /// <param name="errorMessage">Message to be written.</param>
         public static int Error(string errorMessage)
         {
-            File.WriteAllText("DRAVERIO_Error.txt", errorMessage);
+            File.AppendAllLines("DRAVERIO_Error.txt", new[] { errorMessage });
             return 0;
         }
 
@@ -33,7 +33,7 @@ namespace CYBERA.Helper
         /// <param name="debugMessage">Message to be written.</param>
         public static int Debug(string debugMessage)
         {
-            File.WriteAllText("DRAVERIO_Debug.txt", debugMessage);
+            File.AppendAllLines("DRAVERIO_Debug.txt", new[] { debugMessage });
             return 0;
         }
     }

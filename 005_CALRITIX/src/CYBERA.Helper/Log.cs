@@ -6,19 +6,19 @@ namespace CYBERA.Helper
     {
         public static int Message(string message)
         {
-            File.WriteAllText("CALRITIX_Message.txt", message);
+            File.AppendAllLines("CALRITIX_Message.txt", new[] { message });
             return 0;
         }
 
         public static int Error(string errorMessage)
         {
-            File.WriteAllText("CALRITIX_Error.txt", errorMessage);
+            File.AppendAllLines("CALRITIX_Error.txt", new[] { errorMessage });
             return 0;
         }
 
         public static int Debug(string debugMessage)
         {
-            File.WriteAllText("CALRITIX_Debug.txt", debugMessage);
+            File.AppendAllLines("CALRITIX_Debug.txt", new[] { debugMessage });
             return 0;
         }
     }

@@ -6,17 +6,17 @@ namespace CYBERA.Helper
     {
         public static int Message(string message)
         {
-            File.WriteAllText("BELVIZO_Message.txt", message);
+            File.AppendAllLines("BELVIZO_Message.txt", new[] { message });
             return 0;
         }
         public static int Error(string errorMessage)
         {
-            File.WriteAllText("BELVIZO_Error.txt", errorMessage);
+            File.AppendAllLines("BELVIZO_Error.txt", new[] { errorMessage });
             return 0;
         }
         public static int Debug(string debugMessage)
         {
-            File.WriteAllText("BELVIZO_Debug.txt", debugMessage);
+            File.AppendAllLines("BELVIZO_Debug.txt", new[] { debugMessage });
             return 0;
         }
     }
