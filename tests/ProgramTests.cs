@@ -116,20 +116,25 @@ namespace Program.Tests
         public void CalritixCalculatesFansFromTheNativeLibrary()
         {
             using var program = new ProgramRunner("005_CALRITIX", "CALRITIX");
-            string Command(string options, string key, int fans, string input, string path = ".") =>
-                "CALC|1.0.0" + options + "@@@" + JsonConvert.SerializeObject(new Dictionary<string, string>
-                {
-                    ["SET_XML_PATH_PC"] = path, ["KEY"] = key, ["NUMBEROFFANS"] = fans.ToString(),
-                    [fans == 1 ? "GET_CALCULATION_FANMOTOR" : "CALCULATE_FANGRID"] = input
-                });
+            string log = Path.Combine(program.WorkingDirectory, "CALRITIX_Error.txt");
+            File.Delete(log);
+            string Command(string options, string key, int fans, string input, string path = ".")
+            {
+                var data = new Dictionary<string, string> { ["SET_XML_PATH_PC"] = path, ["KEY"] = key };
+                if (fans > 0) data["NUMBEROFFANS"] = fans.ToString();                       // 0: no count
+                if (input != null) data[fans > 1 ? "CALCULATE_FANGRID" : "GET_CALCULATION_FANMOTOR"] = input;
+                return "CALC|1.0.0" + options + "@@@" + JsonConvert.SerializeObject(data);
+            }
 
             var products = Strings(program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}")));
             var low = Strings(program.Send(Command("", "1002", 1, "{\"0\":3000,\"1\":300}")));
             var high = Strings(program.Send(Command("", "K3G355-AY", 1, "{\"0\":3000,\"1\":500}")));
             var grid = Strings(program.Send(Command("", "1003", 2, "FAN=1003;COUNT=2;AIRFLOW=12000;PRESSURE=600")));
             var unknown = Strings(program.Send(Command("", "9999", 1, "{\"0\":3000,\"1\":300}")));
-            var wrongPath = Strings(program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}", "no-such-folder")));
-            string wrongPathLog = File.ReadAllText(Path.Combine(program.WorkingDirectory, "CALRITIX_Error.txt"));
+            var noCount = Strings(program.Send(Command("", "1002", 0, "{\"0\":3000,\"1\":300}")));
+            var noInput = Strings(program.Send(Command("", "1002", 1, null)));
+            string wrongPath = program.Send(Command("", "1002", 1, "{\"0\":3000,\"1\":300}", "no-such-folder"));
+            string wrongAgain = program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}", "no-such-folder"));
             var pathAgain = Strings(program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}")));
 
             Assert.Equal(new[] { "GET_PRODUCTS_PC" }, products.Keys);
@@ -145,8 +150,11 @@ namespace Program.Tests
             Assert.Equal("0", (string)gridOutput["STATUS"]);
             Assert.Contains("AIRFLOW_PER_FAN=6000.0", (string)gridOutput["OUTPUT"]);
             Assert.Equal(1, JsonConvert.DeserializeObject<Dictionary<string, double>>(unknown["GET_CALCULATION_FANMOTOR"])["STATUS"]);
-            Assert.Empty(wrongPath);
-            Assert.Equal("SET_XML_PATH_PC returned error: 1", wrongPathLog);
+            Assert.Equal(low, noCount);                                      // one fan unless a count is given
+            Assert.Contains("STATUS", noInput["GET_CALCULATION_FANMOTOR"]);
+            Assert.Equal("#ERROR:PREREQUISITES FAILED!", wrongPath);
+            Assert.Equal("#ERROR:PREREQUISITES FAILED!", wrongAgain);
+            Assert.Equal(new[] { "SET_XML_PATH_PC returned error: 1", "SET_XML_PATH_PC returned error: 1" }, File.ReadAllLines(log));
             Assert.Equal(products, pathAgain);                               // the corrected path is set again
         }
 

@@ -95,7 +95,10 @@ namespace CYBERA.EXE
 
                 DeserializeDllInput(input[1]);
 
-                CheckPreRequisities();
+                if (CheckPreRequisities() != 0)
+                {
+                    return "#ERROR:PREREQUISITES FAILED!";
+                }
 
                 if (mainCommand.Length >= 3 && mainCommand[2] == "GETONLYPRODUCTCODES")
                 {
@@ -103,7 +106,7 @@ namespace CYBERA.EXE
                 }
                 else
                 {
-                    if (NumberOfParallelFans == 1)
+                    if (NumberOfParallelFans <= 1)
                     {
                         GET_CALCULATION_FANMOTOR();
                     }
@@ -253,7 +256,7 @@ namespace CYBERA.EXE
             public static int GET_CALCULATION_FANMOTOR()
             {
                 // Deserialize the JSON string into a dictionary
-                Dictionary<string, double> sourceJSONDictionary = JsonConvert.DeserializeObject<Dictionary<string, double>>(GET_CALCULATION_FANMOTOR_input_JSON);
+                Dictionary<string, double> sourceJSONDictionary = JsonConvert.DeserializeObject<Dictionary<string, double>>(GET_CALCULATION_FANMOTOR_input_JSON) ?? new Dictionary<string, double>();
 
                 // Create and initialize Input1
                 double[] Input1 = new double[100];
