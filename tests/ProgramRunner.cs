@@ -42,6 +42,10 @@ namespace Program.Tests
             return _base64 ? Encoding.UTF8.GetString(Convert.FromBase64String(line)) : line;
         }
 
+        public void CloseInput() => _process.StandardInput.Close();
+
+        public bool WaitForExit(int milliseconds) => _process.WaitForExit(milliseconds);
+
         public void Dispose()
         {
             if (!_process.HasExited)

@@ -34,6 +34,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ProgramsEndCleanlyWhenTheirInputClosesOrStaysSilentForAMinute()
+        {
+            var parts = new[] { "001_ALVILOR", "002_TALNELIX", "003_NORTAZA", "004_DRAVERIO", "005_CALRITIX", "007_BELVIZO" };
+            var silent = parts.ToDictionary(p => p, p => new ProgramRunner(p, p.Substring(4)));
+            var closed = parts.Where(p => p != "002_TALNELIX").Select(p => new ProgramRunner(p, p.Substring(4))).ToList();
+            string ErrorLog(string part) => Path.Combine(silent[part].WorkingDirectory, part.Substring(4) + "_Error.txt");
+            try
+            {
+                foreach (string part in parts) File.Delete(ErrorLog(part));
+                closed.ForEach(p => p.CloseInput());
+                Assert.All(closed, p => Assert.True(p.WaitForExit(10000)));
+                Assert.All(silent.Values, p => Assert.True(p.WaitForExit(90000)));
+                Assert.All(parts, part => Assert.False(File.Exists(ErrorLog(part))));     // no exception on the way out
+            }
+            finally
+            {
+                silent.Values.Concat(closed).ToList().ForEach(p => p.Dispose());
+            }
+        }
+
+        [Fact]
         public void AlvilorCalculatesTheCoil()
         {
             using var program = new ProgramRunner("001_ALVILOR", "ALVILOR");

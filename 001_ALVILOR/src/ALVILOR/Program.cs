@@ -2,6 +2,7 @@ using CYBERA.Helper;
 using System;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace ALVILOR
 {
@@ -32,9 +33,19 @@ namespace ALVILOR
                 CYBERA.EXE.Initialize.Start();
 
                 int sleep = 0;
+                Task<string> reading = Task.Run(Console.In.ReadLine);
                 while (true)
                 {
-                    string base64Input = Console.In.ReadLine(); // Default input reading
+                    string base64Input = "";
+                    if (reading.IsCompleted)
+                    {
+                        base64Input = reading.Result; // Default input reading, in the background
+                        reading = Task.Run(Console.In.ReadLine);
+                    }
+                    if (base64Input == null)
+                    {
+                        Exit();
+                    }
                     string input = Base64Decode(base64Input);
 
                     if (input != null && input != "")

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 
 namespace TALNELIX
 {
@@ -18,10 +19,16 @@ namespace TALNELIX
                 CYBERA.EXE.Initialize.Start();
 
                 int sleep = 0;
+                Task<string> reading = Task.Run(Console.In.ReadLine);
                 while(true)
                 {
-                    string line;
-                    if((line = Console.In.ReadLine()) != null && line != "")
+                    string line = "";
+                    if(reading.IsCompleted)
+                    {
+                        line = reading.Result;
+                        reading = Task.Run(Console.In.ReadLine);
+                    }
+                    if(line != null && line != "")
                     {
                         string response = CYBERA.EXE.Interface.Process(line);
                         Console.Out.WriteLine(response);

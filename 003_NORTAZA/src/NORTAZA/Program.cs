@@ -2,6 +2,7 @@ using CYBERA.EXE;
 using CYBERA.Helper;
 using System;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace NORTAZA
 {
@@ -29,9 +30,16 @@ namespace NORTAZA
                 Initialize.Start();
 
                 int sleep = 0;
+                Task<string> reading = Task.Run(Console.In.ReadLine);
                 while (true)
                 {
-                    string base64_msg_input = Console.In.ReadLine();
+                    string base64_msg_input = "";
+                    if (reading.IsCompleted)
+                    {
+                        base64_msg_input = reading.Result;
+                        reading = Task.Run(Console.In.ReadLine);
+                    }
+                    if (base64_msg_input == null) { Program.Exit(); }
                     string input = Base64Decode(base64_msg_input);
 
                     if (input != null && input != "")

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using CYBERA.Helper;
 using Newtonsoft.Json;
 using System.Threading;
+using System.Threading.Tasks;
 using CYBERA.EXE;
 
 namespace DRAVERIO
@@ -39,10 +40,20 @@ namespace DRAVERIO
 
                 Initialize.Start();
                 int sleep = 0;
+                Task<string> reading = Task.Run(Console.ReadLine);
 
                 while (true)
                 {
-                    string input = Console.ReadLine();
+                    string input = "";
+                    if (reading.IsCompleted)
+                    {
+                        input = reading.Result;
+                        reading = Task.Run(Console.ReadLine);
+                    }
+                    if (input == null)
+                    {
+                        Exit();
+                    }
 
                     string inputDecoded = Base64Decode(input);
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace CALRITIX
 {
@@ -35,11 +36,22 @@ namespace CALRITIX
                 CYBERA.EXE.Initialize.Start();
 
                 int sleep = 0;
+                Task<string> reading = Task.Run(Console.In.ReadLine);
 
                 while (true)
                 {
                     // Read input from terminal (can be a copied line)
-                    string input = Console.In.ReadLine(); // waits for input (or not if cin is filled) 
+                    string input = "";
+                    if (reading.IsCompleted)
+                    {
+                        input = reading.Result; // the line read in the background, then wait for the next one
+                        reading = Task.Run(Console.In.ReadLine);
+                    }
+                    if (input == null)
+                    {
+                        // Input closed: shutdown application
+                        Exit();
+                    }
                     string decodedInput = Base64Decode(input);
 
                     if (decodedInput != null && decodedInput != "")

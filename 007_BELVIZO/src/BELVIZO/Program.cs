@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using CYBERA.Helper;
 using CYBERA.EXE;
 namespace BELVIZO
@@ -28,9 +29,20 @@ namespace BELVIZO
 
                 Initialize.Start();
                 int sleep = 0;
+                Task<string> reading = Task.Run(Console.In.ReadLine);
                 while (true)
                 {
-                    string input = Base64Decode(Console.In.ReadLine());
+                    string line = "";
+                    if (reading.IsCompleted)
+                    {
+                        line = reading.Result;
+                        reading = Task.Run(Console.In.ReadLine);
+                    }
+                    if (line == null)
+                    {
+                        Exit();
+                    }
+                    string input = Base64Decode(line);
                     if (input != null && input != "")
                     {
                         string output = Base64Encode(Interface.Process(input));
