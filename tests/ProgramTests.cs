@@ -62,6 +62,7 @@ namespace Program.Tests
             JObject small = JObject.Parse(program.Send("CALC|1.0.0@@@{\"0\":2,\"1\":\"3600\",\"2\":\"-10,0\"," + geometry + "}"));
             JObject large = JObject.Parse(program.Send("CALC|1.0.0@@@{\"0\":1,\"1\":\"7200\",\"2\":\"-10,0\"," + geometry + "}"));
             JObject noAir = JObject.Parse(program.Send("CALC|1.0.0@@@{\"0\":2,\"1\":0," + geometry + "}"));
+            JObject nullAir = JObject.Parse(program.Send("CALC|1.0.0@@@{\"0\":2,\"1\":null," + geometry + "}"));
 
             Assert.Equal(0, (int)small["Status"]);
             Assert.Equal("12-3R-600x1000-2.5-8C", (string)small["CoilDesc"]);
@@ -73,6 +74,7 @@ namespace Program.Tests
             Assert.True((double)large["1"] < (double)small["1"]);
             Assert.Equal(2 * (double)small["3"], (double)large["3"], 6);       // face velocity
             Assert.NotEqual(0, (int)noAir["Status"]);
+            Assert.Equal(noAir.ToString(), nullAir.ToString());            // a null value reads as none
         }
 
         [Fact]

@@ -7,7 +7,7 @@ namespace CYBERA.Helper
         public static double JObject_GetValue_Double(JObject jobject, string property)
         {
             JToken valueToken = jobject[property];
-            if (valueToken == null)
+            if (valueToken == null || valueToken.Type == JTokenType.Null)
                 return 0;
             double value = 0;
             if (valueToken.Type == JTokenType.String)

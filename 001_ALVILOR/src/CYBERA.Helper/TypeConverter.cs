@@ -49,7 +49,8 @@ namespace CYBERA.Helper
             try
             {
                 valueDouble = TypeConverter.ToDouble(value);
-                return (true);
+                string corrected = new Regex(@"[^E0-9.+-]").Replace(value.Replace(",", "."), "");
+                return (System.Double.TryParse(corrected, NumberStyles.Any, CultureInfo.InvariantCulture, out _));
             }
             catch (Exception)
             {
