@@ -124,6 +124,7 @@ namespace Program.Tests
             var single = Strings(program.Send("CALC|1.0.0@@@{" + input + "}"));
             var combi = Strings(program.Send("CALC|1.0.0@@@{" + input + ",\"Combi\":\"1\"}"));
             var wrong = Strings(program.Send("CALC|1.0.0@@@{\"airVolume_supplyIn\":\"0\",\"airVolume_exhaustIn\":\"0\",\"stdAirVolume_supplyIn\":\"0\",\"stdAirVolume_exhaustIn\":\"0\"}"));
+            var unreadable = Strings(program.Send("CALC|1.0.0@@@{" + input.Replace("\"1\",\"airPressure", "null,\"airPressure").Replace("\"600\"", "\"6.0.0\"") + "}"));
 
             Assert.Equal("", single["errors"]);
             Assert.InRange(Number(single["temperature_supplyOut"]), -15.0, 22.0);
@@ -131,6 +132,7 @@ namespace Program.Tests
             Assert.True(Number(combi["exchangeEfficiencyDry_supply"]) > Number(single["exchangeEfficiencyDry_supply"]));
             Assert.True(Number(combi["pressureDrop_supplyOut"]) > Number(single["pressureDrop_supplyOut"]));
             Assert.StartsWith("BP", single["bypassCode"]);
+            Assert.Equal(("", ""), (unreadable["type"], unreadable["packageWidth"]));     // read as empty, not as zero
             Assert.Equal("2", wrong["status"]);
             Assert.Equal(new[] { "1", "2" }, wrong["errors"].Split('|', StringSplitOptions.RemoveEmptyEntries));
         }

@@ -88,6 +88,7 @@ namespace CYBERA.Helper
                 }
                 catch (System.Exception exp)
                 {
+                    d = Empty_Double;
                     Log.Error("DRAVERIO: CYBERA.Helper.TypeConverter.ToDouble: Conversion from string launched an exception: " + exp.ToString());
                 }
                 return d;
@@ -101,6 +102,7 @@ namespace CYBERA.Helper
                 int i = Empty_Int;
                 try
                 {
+                    if (value == null) { return i; }
                     i = System.Convert.ToInt32(value);
                 }
                 catch (System.Exception exp)

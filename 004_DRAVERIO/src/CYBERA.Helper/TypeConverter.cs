@@ -159,6 +159,7 @@ namespace CYBERA.Helper
                 }
                 catch (Exception e)
                 {
+                    result = Empty_Double;
                     Log.Error("DRAVERIO: CYBERA.Helper.TypeConverter.ToDouble: Conversion from string launched an exception: " + e.ToString());
                 }
                 return result;
@@ -177,6 +178,11 @@ namespace CYBERA.Helper
 
                 try
                 {
+                    // Check empty.
+                    if (value == null)
+                    {
+                        return result;
+                    }
                     result = Convert.ToInt32(value);
                 }
                 catch (Exception e)
