@@ -194,10 +194,12 @@ namespace Program.Tests
             fan.Execute(half, ahu);
             Assert.InRange(half.Pel_FAN2_j, 0.1, 0.5 * 1.8);
 
-            HourlyState off = Hour(0, 18, 22);
-            off.qv2_j = 0;
-            fan.Execute(off, ahu);
-            Assert.Equal(0, off.Pel_FAN1_j + off.Pel_FAN2_j);
+            HourlyState supplyOff = Hour(0, 18, 22);
+            supplyOff.qv2_j = 0;
+            supplyOff.DWO = 2;
+            fan.Execute(supplyOff, ahu);
+            Assert.True(supplyOff.Pel_FAN1_j > 0);                // the exhaust fan runs on alone
+            Assert.Equal(0, supplyOff.Pel_FAN2_j);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Vallavio.Lcc.Functions
         public void Execute(HourlyState state, AhuSpecification ahu)
         {
             // Skip if no airflow
-            if (state.qv1_j == 0 || state.qv2_j == 0)
+            if (state.qv1_j == 0 && state.qv2_j == 0)
             {
                 state.Pel_FAN1_j = 0;
                 state.Pel_FAN2_j = 0;
@@ -139,12 +139,12 @@ namespace Vallavio.Lcc.Functions
             }
             else if (!isDry && isWpcDry)
             {
-                state.Pel_FAN2_j = Pel2_sec * (ps_fan2 + DeltaPcw) / ps_fan2;
+                state.Pel_FAN2_j = ps_fan2 > 0 ? Pel2_sec * (ps_fan2 + DeltaPcw) / ps_fan2 : 0;
                 state.Trace?.AppendLine("[FAN]   CASE 2 (DWO=wet, WPC=dry)");
             }
             else if (isDry && !isWpcDry)
             {
-                state.Pel_FAN2_j = Pel2_sec * ps_fan2 / (ps_fan2 + DeltaPcw);
+                state.Pel_FAN2_j = ps_fan2 > 0 ? Pel2_sec * ps_fan2 / (ps_fan2 + DeltaPcw) : 0;
                 state.Trace?.AppendLine("[FAN]   CASE 3 (DWO=dry, WPC=wet)");
             }
             else
