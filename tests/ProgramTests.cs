@@ -28,6 +28,7 @@ namespace Program.Tests
         {
             using var program = new ProgramRunner(folder, name, base64);
             Assert.Equal("#ERROR:NO INPUT DATA!", program.Send("CALC|1.0.0"));            // and the program goes on
+            Assert.Contains("ERROR", program.Send("CALC|1.0.0@@@"), StringComparison.OrdinalIgnoreCase);
             Assert.Equal("#ERROR:UNKNOWN COMMAND!", program.Send("SELECT|1.0.0@@@{}"));
             Assert.Equal("#ERROR:NO MAIN COMMAND PARAMETER!", program.Send("CALC@@@{}"));
             Assert.StartsWith("#ERROR:MAIN COMMAND PARAMETER 'CALC' UNKNOWN VERSION!", program.Send("CALC|2.0.0@@@{}"));

@@ -47,7 +47,7 @@ namespace CYBERA.EXE
         {
             public static string V_1_0_0(string[] input)
             {
-                if (input.Length < 2)
+                if (input.Length < 2 || input[1] == "")
                 {
                     return "#ERROR:NO INPUT DATA!";
                 }

@@ -40,7 +40,7 @@ namespace CYBERA.EXE
         {
             public static string V_1_0_0(string[] input)
             {
-                if (input.Length < 2) { return "#ERROR:NO INPUT DATA!"; }
+                if (input.Length < 2 || input[1] == "") { return "#ERROR:NO INPUT DATA!"; }
                 Dictionary<string, string> dict_input = JsonConvert.DeserializeObject<Dictionary<string, string>>(input[1]);
 
                 using (var eriRheCalculatorBuilder = new EriRhePlatformBuilder())

@@ -48,7 +48,7 @@ namespace CYBERA.EXE
             static Ekocoil_Coils Dll = (Ekocoil_Coils)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("6B5D7756-AC80-4F70-A29C-A351AD9AF94A")) ?? typeof(Ekocoil_Coils));
             public static string V_1_0_0(string[] input)
             {
-                if (input.Length < 2)
+                if (input.Length < 2 || input[1] == "")
                 {
                     return "#ERROR:NO INPUT DATA!";
                 }
