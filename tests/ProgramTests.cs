@@ -159,6 +159,7 @@ namespace Program.Tests
             var unknown = Strings(program.Send(Command("", "9999", 1, "{\"0\":3000,\"1\":300}")));
             var noCount = Strings(program.Send(Command("", "1002", 0, "{\"0\":3000,\"1\":300}")));
             var noInput = Strings(program.Send(Command("", "1002", 1, null)));
+            var nullInput = Strings(program.Send("CALC|1.0.0@@@{\"SET_XML_PATH_PC\":\".\",\"KEY\":\"1002\",\"GET_CALCULATION_FANMOTOR\":null}"));
             string wrongPath = program.Send(Command("", "1002", 1, "{\"0\":3000,\"1\":300}", "no-such-folder"));
             string wrongAgain = program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}", "no-such-folder"));
             var pathAgain = Strings(program.Send(Command("|GETONLYPRODUCTCODES", "1002", 1, "{}")));
@@ -178,6 +179,7 @@ namespace Program.Tests
             Assert.Equal(1, JsonConvert.DeserializeObject<Dictionary<string, double>>(unknown["GET_CALCULATION_FANMOTOR"])["STATUS"]);
             Assert.Equal(low, noCount);                                      // one fan unless a count is given
             Assert.Contains("STATUS", noInput["GET_CALCULATION_FANMOTOR"]);
+            Assert.Equal(noInput, nullInput);                                // a null value reads as none
             Assert.Equal("#ERROR:PREREQUISITES FAILED!", wrongPath);
             Assert.Equal("#ERROR:PREREQUISITES FAILED!", wrongAgain);
             Assert.Equal(new[] { "SET_XML_PATH_PC returned error: 1", "SET_XML_PATH_PC returned error: 1" }, File.ReadAllLines(log));

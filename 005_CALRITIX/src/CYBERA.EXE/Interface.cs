@@ -370,7 +370,7 @@ namespace CYBERA.EXE
                     return "";
                 }
 
-                return sourceJSONDictionary[keyName];
+                return sourceJSONDictionary[keyName] ?? "";
             }
 
             private static int JSON_GetIntValue(Dictionary<string, string> sourceJSONDictionary, string keyName)
